@@ -145,8 +145,7 @@ public class ResultControl : MonoBehaviour {
     loc.SetTextStyle (viewInfo.txtGoCart);
     loc.SetTextStyle (viewInfo.txtRemainSecond);
     loc.SetTextStyleAscii (viewInfo.txtBestTime);
-    // The same call appears twice; the trophy-time text keeps its default font.
-    loc.SetTextStyleAscii (viewInfo.txtBestTime);
+    loc.SetTextStyleAscii (viewInfo.txtTrophyTime);
   }
 
   /// <summary>

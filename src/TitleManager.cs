@@ -249,7 +249,7 @@ public class TitleManager : MonoBehaviour {
                 var levelId = Constant.GetLevelId(level, difficulty);
                 var cell = m_StageCellButtonMap[levelId];
                 // Lock status priority: opened, then unlockable by ad, otherwise closed.
-                StageCellButton.LockStatus lockStatus = (UserDataUtil.IsOpened(level, difficulty) ? StageCellButton.LockStatus.Unlock : (CanUnlock(level, difficulty) ? StageCellButton.LockStatus.UnlikableViaAdvertisement : StageCellButton.LockStatus.ClosedByLevelLimitOrTrophy));
+                StageCellButton.LockStatus lockStatus = (UserDataUtil.IsOpened(level, difficulty) ? StageCellButton.LockStatus.None : (CanUnlock(level, difficulty) ? StageCellButton.LockStatus.Unlockable : StageCellButton.LockStatus.Locked));
                 bool isCleared = UserDataUtil.IsCleared(level, difficulty);
                 bool isTrophy = UserDataUtil.GetHasTrophy(level, difficulty);
 
@@ -271,7 +271,7 @@ public class TitleManager : MonoBehaviour {
     {
         var levelId = Constant.GetLevelId(level, difficulty);
         var cell = m_StageCellButtonMap[levelId];
-        StageCellButton.LockStatus lockStatus = (isLock ? StageCellButton.LockStatus.ClosedByLevelLimitOrTrophy : StageCellButton.LockStatus.Unlock);
+        StageCellButton.LockStatus lockStatus = (isLock ? StageCellButton.LockStatus.Locked : StageCellButton.LockStatus.None);
         cell.SetParams(level, difficulty, UserDataUtil.IsCleared(level, difficulty), UserDataUtil.GetHasTrophy(level, difficulty), lockStatus);
     }
 

@@ -444,8 +444,8 @@ public class UserDataUtil : MonoBehaviour
     }
 
     /// <summary>
-    /// A failure changes no stored level data; it only fills the result and checks play-count
-    /// achievements.
+    /// A failure changes no stored level data; it counts the play and the failure, fills the result
+    /// and checks play-count achievements.
     /// </summary>
     public static GameManager.ResultData SetLevelFail(int level, GameManager.Difficulty difficulty, int time)
     {
@@ -457,8 +457,8 @@ public class UserDataUtil : MonoBehaviour
         }
 
 
-        // playNum is not incremented on failure here, so a TotalPlayNum check sees the count from
-        // earlier plays only.
+        // Counted as a play and a failure before the check, so a TotalPlayNum check sees this play.
+        SetUserSummaryData(false, false);
         List<UserAchievement> newUserAchievements = SetAchievementsForFail(level, difficulty);
 
         resultData.achievements = newUserAchievements;

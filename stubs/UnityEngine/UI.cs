@@ -1,0 +1,62 @@
+// Stand-in for the game engine's UI toolkit (Text, Image, Button, ColorBlock, Dropdown) and its
+// events (UnityEvent, UnityAction): state only, nothing is drawn.
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+
+    public class UnityEvent
+    {
+        private readonly List<UnityAction> m_Listeners = new List<UnityAction>();
+
+        public void AddListener(UnityAction call) { m_Listeners.Add(call); }
+
+        public void Invoke()
+        {
+            foreach (var call in m_Listeners.ToArray()) call();
+        }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public class Text : Behaviour
+    {
+        public string text { get; set; } = string.Empty;
+        public Font font { get; set; }
+    }
+
+    public class Image : Behaviour
+    {
+        public float fillAmount { get; set; } = 1f;
+        public Color color { get; set; } = Color.white;
+    }
+
+    public struct ColorBlock
+    {
+        public Color normalColor { get; set; }
+    }
+
+    public class Button : Behaviour
+    {
+        public class ButtonClickedEvent : Events.UnityEvent { }
+
+        public bool interactable { get; set; } = true;
+        public ColorBlock colors { get; set; }
+        public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
+    }
+
+    public class Dropdown : Behaviour
+    {
+        public class OptionData
+        {
+            public OptionData(string text) { this.text = text; }
+
+            public string text { get; set; }
+        }
+
+        public List<OptionData> options { get; } = new List<OptionData>();
+        public int value { get; set; }
+    }
+}
