@@ -220,6 +220,9 @@ public class LevelTests : LevelTest
         UserDataUtil.SetNoAdsAndInfiniteBalls(true);
         gameManager = StartLevel(6, GameManager.Difficulty.Normal);
         Assert.False((bool)Field(gameManager, "m_bLotResultAds"));
+        Play(gameManager);
+        Finish(gameManager, false);
+        Assert.DoesNotContain("Ad: banner shown", Output.ToString());
         gameManager = StartLevel(6, GameManager.Difficulty.Hard);
         Assert.False((bool)Field(gameManager, "m_bLotResultAds"));
         UserDataUtil.SetNoAdsAndInfiniteBalls(false);
