@@ -80,8 +80,6 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return this; } }
 
-        public GameObject() : this("New Game Object") { }
-
         // The unwritten scenes do not say which objects are UI, so every object carries a
         // RectTransform (a Transform with the UI's size and anchored position).
         public GameObject(string name)
@@ -312,18 +310,17 @@ namespace UnityEngine
 
         internal bool Alive { get { return !m_Done && m_Owner != null && m_Owner.gameObject.activeInHierarchy; } }
 
-        // Waits for a nested coroutine or an unfinished download; anything else waits one frame.
+        // Waits for a nested coroutine to finish; anything else (null, a download) waits one frame.
         internal void Step()
         {
             if (m_Waiting is Coroutine c && !c.m_Done) return;
-            if (m_Waiting is WWW w && !w.isDone) return;
             if (!m_Routine.MoveNext())
             {
                 m_Done = true;
                 (m_Routine as IDisposable)?.Dispose();
                 return;
             }
-            m_Waiting = m_Routine.Current is IEnumerator nested ? m_Owner.StartCoroutine(nested) : m_Routine.Current;
+            m_Waiting = m_Routine.Current;
         }
     }
 
@@ -339,10 +336,6 @@ namespace UnityEngine
         public Transform parent { get { return m_Parent; } }
 
         public Transform root { get { return m_Parent == null ? this : m_Parent.root; } }
-
-        public int childCount { get { return m_Children.Count; } }
-
-        public Transform GetChild(int index) { return m_Children[index]; }
 
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
@@ -377,8 +370,6 @@ namespace UnityEngine
             get { return m_Parent == null ? localScale : Vector3.Scale(m_Parent.lossyScale, localScale); }
         }
 
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
-
         public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         public Vector3 TransformPoint(Vector3 point)
@@ -411,8 +402,6 @@ namespace UnityEngine
         public void SetAsFirstSibling() { Siblings().Remove(this); Siblings().Insert(0, this); }
 
         public void SetAsLastSibling() { Siblings().Remove(this); Siblings().Add(this); }
-
-        public int GetSiblingIndex() { return Siblings().IndexOf(this); }
 
         private List<Transform> Siblings() { return m_Parent != null ? m_Parent.m_Children : Host.s_Roots; }
 

@@ -7,7 +7,6 @@ namespace UnityEngine
         internal int m_Scene;
 
         public bool allowSceneActivation { get; set; } = true;
-        public bool isDone { get; internal set; }
     }
 }
 

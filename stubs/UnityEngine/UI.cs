@@ -1,21 +1,13 @@
 // Stand-in for the game engine's UI toolkit (Text, Image, Button, ColorBlock, Dropdown) and its
-// events (UnityEvent, UnityAction): state only, nothing is drawn.
+// events (UnityEvent): state only, nothing is drawn.
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-
     public class UnityEvent
     {
-        private readonly List<UnityAction> m_Listeners = new List<UnityAction>();
-
-        public void AddListener(UnityAction call) { m_Listeners.Add(call); }
-
-        public void Invoke()
-        {
-            foreach (var call in m_Listeners.ToArray()) call();
-        }
+        // No listener is wired here: the scenes that would wire them are not written.
+        public void Invoke() { }
     }
 }
 
