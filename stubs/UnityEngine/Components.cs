@@ -74,17 +74,12 @@ namespace UnityEngine
         // Tests the colliders' bounds; a collider that holds the ray's origin is not hit.
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance)
         {
-            foreach (var go in Host.AllObjects())
+            foreach (var col in Host.Colliders())
             {
-                if (!go.activeInHierarchy) continue;
-                foreach (var c in go.m_Components)
-                {
-                    if (!(c is Collider col) || !col.enabled) continue;
-                    Bounds b = col.bounds;
-                    if (b.Contains(origin)) continue;
-                    float d = b.IntersectRay(origin, direction.normalized);
-                    if (d >= 0f && d <= maxDistance) return true;
-                }
+                Bounds b = col.bounds;
+                if (b.Contains(origin)) continue;
+                float d = b.IntersectRay(origin, direction.normalized);
+                if (d >= 0f && d <= maxDistance) return true;
             }
             return false;
         }

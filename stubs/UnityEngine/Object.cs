@@ -4,7 +4,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -184,10 +183,7 @@ namespace UnityEngine
         {
             foreach (var c in m_Components.ToArray())
             {
-                if (!(c is MonoBehaviour) || c.m_Destroyed) continue;
-                MethodInfo m = c.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                if (m == null) continue;
-                Host.Call(m, c, m.GetParameters().Length == 0 ? null : new[] { value });
+                if (c is MonoBehaviour mb && !c.m_Destroyed) Host.Send(mb, methodName, new[] { value });
             }
         }
 
