@@ -329,7 +329,8 @@ public class GameManager : MonoBehaviour {
         scriptInfo.camaraControll.lookPath = scriptInfo.stageConfig.GetLookPath();
         scriptInfo.camaraControll.lookTarget = scriptInfo.stageConfig.GetLookTarget();
 
-        // A retry on the same difficulty keeps the track going instead of restarting it.
+        // A retry on the same difficulty keeps the track going instead of restarting it, unless it
+        // is fading out after a failure.
         if (!SingletonManager.SoundManagerInstance.IsPlayingSameAudioClip(bgmClip)) {
             SingletonManager.SoundManagerInstance.PlayBgm(bgmClip, true, bgmClipVolume);
         }

@@ -77,9 +77,9 @@ public class InputManager : MonoBehaviour {
     axis.y = Mathf.Clamp (axis.y, -3.0f, 3.0f);
     axis.z = Mathf.Clamp (axis.z, -3.0f, 3.0f);
 
-    // The angle grows with the remaining error; a 3-degree error on one axis at a 0.02 s step
-    // turns 180 * 3 * 0.02 = 10.8 degrees.
-    B.RotateAround (A.position, axis, 180.0f * axis.magnitude * Time.fixedDeltaTime);
+    // The angle grows with the remaining error but never passes it, so the stage settles on the
+    // target instead of overshooting: at a 0.02 s step 180 * 0.02 = 3.6 times the error is capped to it.
+    B.RotateAround (A.position, axis, Mathf.Min (180.0f * axis.magnitude * Time.fixedDeltaTime, axis.magnitude));
   }
 
   void RotateRigidBodyAroundPointBy (Rigidbody rb, Vector3 origin, Vector3 axis, float angle) {

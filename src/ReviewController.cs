@@ -34,6 +34,8 @@ public class ReviewController : MonoBehaviour {
     }
 
     this.gameObject.SetActive (true);
+    // Found here as well, since Start has not run yet when the object was inactive.
+    window = transform.Find ("Window").gameObject;
     window.SetActive (false);
 
     Invoke ("ShowWindow", 2f);

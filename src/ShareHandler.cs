@@ -38,10 +38,14 @@ public class ShareHandler {
 
 		isDone = true;
 
-		// The native share reads from a file path, so the downloaded bytes are written out first.
-		File.WriteAllBytes(IMAGEPATH, _www.bytes);
-		SocialConnector.SocialConnector.Share( _text, _url, IMAGEPATH);
+		// The native share reads from a file path, so the downloaded bytes are written out first;
+		// a failed read shares nothing.
+		if (string.IsNullOrEmpty(_www.error)) {
+			File.WriteAllBytes(IMAGEPATH, _www.bytes);
+			SocialConnector.SocialConnector.Share( _text, _url, IMAGEPATH);
+		}
 		
+		_www.Dispose();
 		_www = null;
 	}
 }

@@ -31,6 +31,7 @@ public class SoundManager : MonoBehaviour
     public void PlayBgm(AudioClip clip, bool loop, float volume = 1f)
     {
         bgm.Stop();
+        isFadeout = false;
         bgm.clip = clip;
         bgm.loop = loop;
         bgm.volume = volume;
@@ -39,7 +40,7 @@ public class SoundManager : MonoBehaviour
 
     public bool IsPlayingSameAudioClip(AudioClip clip)
     {
-        return (bgm.isPlaying && clip == bgm.clip);
+        return (bgm.isPlaying && clip == bgm.clip && !isFadeout);
     }
 
     public void SetVolumeRate(float rate)

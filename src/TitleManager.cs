@@ -486,12 +486,17 @@ public class TitleManager : MonoBehaviour {
     /// path. It is then copied to the temp cache so the share plugin gets a real file.
     /// </summary>
     private IEnumerator Share(string text, string url, string streamAssetsImagePath) {
-        var www = new WWW(streamAssetsImagePath);
-        yield return www;
-        string imagePath = Application.temporaryCachePath + "/shareimage.png";
-        File.WriteAllBytes(imagePath, www.bytes);
+        using (var www = new WWW(streamAssetsImagePath)) {
+            yield return www;
+            // A failed read shares nothing rather than an empty image.
+            if (!string.IsNullOrEmpty(www.error)) {
+                yield break;
+            }
+            string imagePath = Application.temporaryCachePath + "/shareimage.png";
+            File.WriteAllBytes(imagePath, www.bytes);
 
-        SocialConnector.SocialConnector.Share(text, url, imagePath);
+            SocialConnector.SocialConnector.Share(text, url, imagePath);
+        }
     }
 
     public void OnTitleToCartClick() {

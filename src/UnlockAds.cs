@@ -67,10 +67,10 @@ public class UnlockAds {
         if (UserDataUtil.IsNoAdsAndInfiniteBalls()) {
             return;
         }
-        rewardBasedVideo.Show();
-        // Cleared after Show is called. The reward callback sets it to true again.
+        // Set before Show is called, so a reward or close callback fired during Show is kept.
         isRewarded = false;
         isShowing = true;
+        rewardBasedVideo.Show();
     }
 
     public bool IsRewarded() {

@@ -83,17 +83,17 @@ public class LevelTests : LevelTest
         Frames(1);
         Assert.Equal(0.8f, rolling.volume, 3);
 
-        // The stage turns toward the tilt in steps of up to 10.8 degrees, so it stays within one of it.
+        // The stage settles on the tilt, clamped at 45 degrees, and does not swing around it.
         Host.GyroAttitude = Quaternion.AngleAxis(30f, new Vector3(1f, 0f, 0f));
         Host.Run(0.7f);
-        Assert.InRange(Tilt(Stage.rotation.eulerAngles.x), -41f, -19f);
+        Assert.InRange(Tilt(Stage.rotation.eulerAngles.x), -30.5f, -29.5f);
         Host.GyroAttitude = Quaternion.AngleAxis(80f, new Vector3(1f, 0f, 0f));
         Host.Run(0.7f);
-        Assert.InRange(Tilt(Stage.rotation.eulerAngles.x), -56f, -34f);
+        Assert.InRange(Tilt(Stage.rotation.eulerAngles.x), -45.5f, -44.5f);
         Host.GyroAttitude = Quaternion.AngleAxis(50f, new Vector3(0f, 0f, 1f));
         Host.Run(0.6f);
         Vector3 turn = Stage.rotation.eulerAngles;
-        Assert.InRange(Tilt(turn.x), -11f, 11f);
+        Assert.InRange(Tilt(turn.x), -0.5f, 0.5f);
         Assert.Equal(0f, Tilt(turn.y), 1);
         // 60 frames a second count 16 ms each, so the clock runs behind: 2 s of frames show 1.
         Assert.Equal("1", GameObject.FindWithTag("TimeSec").GetComponent<Text>().text);
@@ -116,8 +116,8 @@ public class LevelTests : LevelTest
         Play(gameManager);
         Host.Acceleration = new Vector3(0f, -0.3f, -0.95f);
         Host.Run(1.5f);
-        Assert.InRange(Tilt(Stage.rotation.eulerAngles.x), -33f, -21f);
-        Assert.InRange(Tilt(Stage.rotation.eulerAngles.z), -6f, 6f);
+        Assert.InRange(Tilt(Stage.rotation.eulerAngles.x), -27.5f, -26.5f);
+        Assert.InRange(Tilt(Stage.rotation.eulerAngles.z), -0.5f, 0.5f);
     }
 
     [Fact]
@@ -182,6 +182,27 @@ public class LevelTests : LevelTest
         Assert.Equal("fail", Host.LastTrigger(GameObject.FindWithTag("Result").GetComponent<Animator>()));
         Host.Run(2.5f);
         Assert.False(Bgm.isPlaying);
+    }
+
+    [Fact]
+    public void LeavingAFailureBeforeTheFadeEndsKeepsTheNextMusic()
+    {
+        Boot();
+        GameManager gameManager = StartLevel(2, GameManager.Difficulty.Normal);
+        Play(gameManager);
+        Finish(gameManager, false);
+        gameManager.OnRetryClick();
+        Frames(2);
+        Host.Run(2.5f);
+        Assert.Equal((true, 1f), (Bgm.isPlaying, Bgm.volume));
+
+        gameManager = GameManager.GetInstance();
+        Play(gameManager);
+        Finish(gameManager, false);
+        gameManager.GoToTitleScene();
+        Frames(2);
+        Host.Run(2.5f);
+        Assert.Equal(("Title", true), (SceneManager.GetActiveScene().name, Bgm.isPlaying));
     }
 
     [Fact]

@@ -1,5 +1,5 @@
 // Stand-in for the game engine's data classes: JsonUtility (on Newtonsoft.Json, public fields
-// only), WWW (reads a local path or a file:// address at once) and Resources (registered prefabs,
+// only), WWW (reads a local path or a file:// address at once, a failed read giving an error and no bytes) and Resources (registered prefabs,
 // else blank assets named after the files in Resources/ beside the build).
 using System;
 using System.Collections.Generic;
@@ -43,10 +43,12 @@ namespace UnityEngine
         public WWW(string url)
         {
             string path = url.StartsWith("file://") ? new Uri(url).LocalPath : url;
-            bytes = File.ReadAllBytes(path);
+            try { bytes = File.ReadAllBytes(path); }
+            catch (IOException e) { error = e.Message; bytes = new byte[0]; }
         }
 
         public byte[] bytes { get; }
+        public string error { get; }
         public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
         public bool isDone { get { return true; } }
 
