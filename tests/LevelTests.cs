@@ -185,27 +185,6 @@ public class LevelTests : LevelTest
     }
 
     [Fact]
-    public void LeavingAFailureBeforeTheFadeEndsKeepsTheNextMusic()
-    {
-        Boot();
-        GameManager gameManager = StartLevel(2, GameManager.Difficulty.Normal);
-        Play(gameManager);
-        Finish(gameManager, false);
-        gameManager.OnRetryClick();
-        Frames(2);
-        Host.Run(2.5f);
-        Assert.Equal((true, 1f), (Bgm.isPlaying, Bgm.volume));
-
-        gameManager = GameManager.GetInstance();
-        Play(gameManager);
-        Finish(gameManager, false);
-        gameManager.GoToTitleScene();
-        Frames(2);
-        Host.Run(2.5f);
-        Assert.Equal(("Title", true), (SceneManager.GetActiveScene().name, Bgm.isPlaying));
-    }
-
-    [Fact]
     public void ResultInterstitialPlaysFromTheFourthSkippedEntry()
     {
         ClearNormal(1);
@@ -266,6 +245,9 @@ public class LevelTests : LevelTest
         Assert.Contains("Ad: banner removed", Output.ToString());
         gameManager = GameManager.GetInstance();
         Assert.Equal("Level30(Clone)", Stage.gameObject.name);
+        // Left before the failure's fade-out ends, the music plays on in full.
+        Host.Run(2.5f);
+        Assert.Equal((true, 1f), (Bgm.isPlaying, Bgm.volume));
 
         Play(gameManager);
         Finish(gameManager, true);
@@ -281,7 +263,8 @@ public class LevelTests : LevelTest
         Finish(gameManager, false);
         gameManager.GoToTitleScene();
         Frames(2);
-        Assert.Equal("Title", SceneManager.GetActiveScene().name);
+        Host.Run(2.5f);
+        Assert.Equal(("Title", true), (SceneManager.GetActiveScene().name, Bgm.isPlaying));
     }
 
     [Fact]

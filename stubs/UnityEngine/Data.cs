@@ -1,6 +1,7 @@
 // Stand-in for the game engine's data classes: JsonUtility (on Newtonsoft.Json, public fields
-// only), WWW (reads a local path or a file:// address at once, a failed read giving an error and no bytes) and Resources (registered prefabs,
-// else blank assets named after the files in Resources/ beside the build).
+// only), WWW (reads a local path or a file:// address at once; a failed read gives an error and
+// no bytes) and Resources (registered prefabs, else blank assets named after the files in
+// Resources/ beside the build).
 using System;
 using System.Collections.Generic;
 using System.IO;
