@@ -863,8 +863,8 @@ public class GameManager : MonoBehaviour {
         GameManager.Difficulty nextDifficulty = this.m_Difficulty;
         // Stage 30 is the last of a difficulty; after it play moves to stage 1 of the next. Past
         // Expert this gives 4, which is not a named Difficulty.
-        if (nextStageId >= 30) {
-            nextStageId = 1;
+        if (nextStageId >= Constant.MAX_LEVEL) {
+            nextStageId = Constant.MIN_LEVEL;
             nextDifficulty = (GameManager.Difficulty)((int)nextDifficulty + 1);
         } else {
             nextStageId++;
@@ -919,8 +919,7 @@ public class GameManager : MonoBehaviour {
 
         LocalNotification.Cancel();
 
-        // 86400 seconds is one day.
-        var _time = UserDataUtil.UnixTimestamp() + 86400;
+        var _time = UserDataUtil.UnixTimestamp() + Constant.NOTIFICATION_SECONDS;
         Debug.Log(_time);
         Debug.Log(_message);
         LocalNotification.Notify(_time, "Play TENKYU!", _message);

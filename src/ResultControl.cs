@@ -17,7 +17,6 @@ public class ResultControl : MonoBehaviour {
 
   private ViewInfo viewInfo;
   private int recoveryTime;
-  private const int recovery_seconds = 120;
   private bool isRecoveryDone;
 
   private int m_BallId;
@@ -171,7 +170,7 @@ public class ResultControl : MonoBehaviour {
 
     this.viewInfo.txtRemainSecond.text = string.Format(SingletonManager.LocalizationManagerInstance.GetLocalizedValue("recovery-recharge_sec"), remain);
     // The bar empties as the countdown runs: 60 seconds left fills 60 / 120 = 0.5.
-    this.viewInfo.progress.fillAmount = remain / (float)ResultControl.recovery_seconds;
+    this.viewInfo.progress.fillAmount = remain / (float)Constant.RECOVERY_SECONDS;
 
     // When the time runs out, Retry comes back, the recovery offers are hidden, and Update stops
     // checking.
@@ -237,7 +236,7 @@ public class ResultControl : MonoBehaviour {
     viewInfo.goRemainNum.SetActive(false);
 
     // Stage 30 or higher on Expert offers neither Next nor Unlock.
-    if (result.stageId >= 30 && result.difficulty == GameManager.Difficulty.Expert) {
+    if (result.stageId >= Constant.MAX_LEVEL && result.difficulty == GameManager.Difficulty.Expert) {
       viewInfo.btnUnlockNext.SetActive (false);
       viewInfo.btnNext.SetActive (false);
     } else if (UserDataUtil.IsOpenedNext (result.stageId, result.difficulty)) {

@@ -30,7 +30,7 @@ public class TitleManager : MonoBehaviour {
     /// <summary>
     /// Placeholder only. Start replaces it with the canvas width before the grid is laid out.
     /// </summary>
-    private float SCREEN_WIDTH = 1136f;
+    private float SCREEN_WIDTH = GameManager.FIX_WIDTH;
 
     private enum State {
         None,
@@ -137,7 +137,7 @@ public class TitleManager : MonoBehaviour {
         // Cells for every difficulty go into one continuous grid. A new difficulty starts on the
         // same row where the last one stopped, not on a fresh row.
         foreach (GameManager.Difficulty difficulty in System.Enum.GetValues(typeof(GameManager.Difficulty))) {
-            for (int j = 1; j <= 30; j++) {
+            for (int j = Constant.MIN_LEVEL; j <= Constant.MAX_LEVEL; j++) {
                 // The prefab is loaded again for every cell, 30 times per difficulty.
                 var cell = (GameObject)Resources.Load("Title/btnCell");
                 var go = Instantiate(cell, viewInfo.goButtons.transform, false);
@@ -245,7 +245,7 @@ public class TitleManager : MonoBehaviour {
         int totalClearCount = 0;
         int totalCount = 0;
         foreach (GameManager.Difficulty difficulty in System.Enum.GetValues(typeof(GameManager.Difficulty))) {
-            for (int level = 1; level <= 30; level++) {
+            for (int level = Constant.MIN_LEVEL; level <= Constant.MAX_LEVEL; level++) {
                 var levelId = Constant.GetLevelId(level, difficulty);
                 var cell = m_StageCellButtonMap[levelId];
                 // Lock status priority: opened, then unlockable by ad, otherwise closed.

@@ -112,13 +112,13 @@ public class UserDataUtil : MonoBehaviour
     [Serializable]
     class UserData
     {
-        public UserLevelData[] user_level_data = new UserLevelData[30];
-        public int[] unlocked_time_list = new int[30];
+        public UserLevelData[] user_level_data = new UserLevelData[Constant.MAX_LEVEL];
+        public int[] unlocked_time_list = new int[Constant.MAX_LEVEL];
         public bool replay_enabled = true;
         public bool bgm_enabled = true;
         public bool se_enabled = true;
         public UserLevelData first_user_level_data = new UserLevelData();
-        public int ball_num = 15;
+        public int ball_num = Constant.INITIAL_BALL_NUM;
         public int recover_time;
         public int result_ads_num = 0;
         public int review_status = 0;
@@ -316,14 +316,14 @@ public class UserDataUtil : MonoBehaviour
 
         // Balls recover 120 seconds after the recorded time; a negative result means recovery is
         // already due. Passing no value, or any negative, reads the stored time.
-        return (recoveryTime + 120) - UnixTimestamp(); // 120秒（2分）回復.
+        return (recoveryTime + Constant.RECOVERY_SECONDS) - UnixTimestamp(); // 120秒（2分）回復.
     }
 
     public static void RecoveryBall()
     {
 
 
-        SetRemainNum(15);
+        SetRemainNum(Constant.INITIAL_BALL_NUM);
         userData.recover_time = 0;
 
         userData.lastPlayedAt = 0;
@@ -343,14 +343,14 @@ public class UserDataUtil : MonoBehaviour
     public static int GetRemainNum()
     {
         // Always reports 15 whatever ball_num holds.
-        return 15;
+        return Constant.INITIAL_BALL_NUM;
     }
 
     public static void SetRemainNum(int num)
     {
         // Values outside 0..15 are clamped, so SetRemainNum(20) stores 15 and SetRemainNum(-3)
         // stores 0.
-        userData.ball_num = Mathf.Clamp(num, 0, 15);
+        userData.ball_num = Mathf.Clamp(num, 0, Constant.INITIAL_BALL_NUM);
     }
 
 
@@ -369,7 +369,7 @@ public class UserDataUtil : MonoBehaviour
 
         // Balls reset 7200 seconds (two hours) after the last play; 0 means no reset is pending,
         // either because play is unlimited or nothing was played.
-        return userData.lastPlayedAt + 7200;
+        return userData.lastPlayedAt + Constant.RESET_BALL_SECONDS;
     }
 
     public static bool ShouldResetBall()
@@ -716,17 +716,17 @@ public class UserDataUtil : MonoBehaviour
     {
         // Level 0 means the level before 1 of this difficulty: level 30 of the previous
         // difficulty. Below Normal no case matches and the result is false.
-        if (level < 1)
+        if (level < Constant.MIN_LEVEL)
         {
             // 一つ前の難易度の 30 をチェック.
-            return IsCleared(30, difficulty - 1);
+            return IsCleared(Constant.MAX_LEVEL, difficulty - 1);
         }
 
         // Level 31 maps to level 1 of the next difficulty.
-        if (level > 30)
+        if (level > Constant.MAX_LEVEL)
         {
             // 一つ次の難易度の 1 をチェック.
-            return IsCleared(1, difficulty + 1);
+            return IsCleared(Constant.MIN_LEVEL, difficulty + 1);
         }
 
         switch (difficulty)
@@ -905,20 +905,20 @@ public class UserDataUtil : MonoBehaviour
 
         // An unlock lasts 600 seconds (ten minutes) from when it was granted; after that only
         // clears keep the level open.
-        return unlockedTime + 600 >= UnixTimestamp();
+        return unlockedTime + Constant.UNLOCK_SECONDS >= UnixTimestamp();
     }
 
     public static void UnlockNextLevel(int level, GameManager.Difficulty difficulty)
     {
         // Past Expert level 30 there is nothing further to unlock.
-        if (level >= 30 && difficulty >= GameManager.Difficulty.Expert)
+        if (level >= Constant.MAX_LEVEL && difficulty >= GameManager.Difficulty.Expert)
         {
             return;
         }
 
-        if (level >= 30)
+        if (level >= Constant.MAX_LEVEL)
         {
-            level = 1;
+            level = Constant.MIN_LEVEL;
             difficulty = difficulty + 1;
         }
         else
@@ -933,7 +933,7 @@ public class UserDataUtil : MonoBehaviour
     {
         // Needs both conditions to be true, so a level above 30 on a valid difficulty still gets a
         // record created.
-        if (level > 30 && difficulty > GameManager.Difficulty.Expert)
+        if (level > Constant.MAX_LEVEL && difficulty > GameManager.Difficulty.Expert)
         {
             // Pure mode はここでは解放できない.
             return;
@@ -970,7 +970,7 @@ public class UserDataUtil : MonoBehaviour
         }
 
         // Level 1-Normal は常に選択可能.
-        if (level <= 1 && difficulty == GameManager.Difficulty.Normal)
+        if (level <= Constant.MIN_LEVEL && difficulty == GameManager.Difficulty.Normal)
         {
             return true;
         }
@@ -998,9 +998,9 @@ public class UserDataUtil : MonoBehaviour
 
     public static bool IsOpenedNext(int level, GameManager.Difficulty difficulty)
     {
-        if (level >= 30)
+        if (level >= Constant.MAX_LEVEL)
         {
-            level = 1;
+            level = Constant.MIN_LEVEL;
             difficulty = difficulty + 1;
         }
         else
@@ -1028,7 +1028,7 @@ public class UserDataUtil : MonoBehaviour
         GameManager.Difficulty[] difficulties = (GameManager.Difficulty[])Enum.GetValues(typeof(GameManager.Difficulty));
         foreach (GameManager.Difficulty difficulty in difficulties)
         {
-            for (int level = 1; level <= 30; level++)
+            for (int level = Constant.MIN_LEVEL; level <= Constant.MAX_LEVEL; level++)
             {
                 bool bOpened = IsOpened(level, difficulty);
 
@@ -1055,9 +1055,9 @@ public class UserDataUtil : MonoBehaviour
 
         GetUnlockableLevel(ref nextLevel, ref nextDifficulty);
 
-        if (level >= 30)
+        if (level >= Constant.MAX_LEVEL)
         {
-            level = 1;
+            level = Constant.MIN_LEVEL;
             difficulty = difficulty + 1;
         }
         else
