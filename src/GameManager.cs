@@ -215,27 +215,27 @@ public class GameManager : MonoBehaviour {
             m_Difficulty = queryDifficulty;
             // Stage and config prefabs are named by a two-digit id, so stage 7 loads
             // "Stage/Level07" and "Stage/LevelConfig07".
-            GameObject field = (GameObject)Resources.Load(String.Format("Stage/Level{0:D2}", stageId));
-            viewInfo.stage = Instantiate(field);
+            GameObject stagePrefab = (GameObject)Resources.Load(String.Format("Stage/Level{0:D2}", stageId));
+            viewInfo.stage = Instantiate(stagePrefab);
             viewInfo.stageContainer = viewInfo.stage.transform.Find("container").gameObject;
 
-            GameObject level_config = (GameObject)Resources.Load(String.Format("Stage/LevelConfig{0:D2}", stageId));
-            GameObject levelConfig = (GameObject)Instantiate(level_config);
+            GameObject levelConfigPrefab = (GameObject)Resources.Load(String.Format("Stage/LevelConfig{0:D2}", stageId));
+            GameObject levelConfig = (GameObject)Instantiate(levelConfigPrefab);
 
             // change material
             Material material;
-            Material material2;
-            Material material3;
-            Material material4;
+            Material simpleMaterial;
+            Material objectMaterial;
+            Material flatMaterial;
             Material skyboxMaterial;
             // Stages are authored with Normal materials; each difficulty picks a replacement set,
             // skybox, ball physics and music.
             switch (queryDifficulty) {
                 case GameManager.Difficulty.Hard: {
                     material = (Material)(Resources.Load("Material/Hard"));
-                    material2 = (Material)(Resources.Load("Material/HardSimple"));
-                    material3 = (Material)(Resources.Load("Material/HardObject"));
-                    material4 = (Material)(Resources.Load("Material/HardFlat"));
+                    simpleMaterial = (Material)(Resources.Load("Material/HardSimple"));
+                    objectMaterial = (Material)(Resources.Load("Material/HardObject"));
+                    flatMaterial = (Material)(Resources.Load("Material/HardFlat"));
                     skyboxMaterial = (Material)(Resources.Load("Material/SkyboxHard"));
                     viewInfo.player.GetComponent<Collider>().material = (PhysicMaterial)Resources.Load("Material/PhysicMaterialExpert");
                     bgmClip = m_HardBgm;
@@ -244,9 +244,9 @@ public class GameManager : MonoBehaviour {
                 }
                 case GameManager.Difficulty.Expert: {
                     material = (Material)(Resources.Load("Material/Expert"));
-                    material2 = (Material)(Resources.Load("Material/ExpertSimple"));
-                    material3 = (Material)(Resources.Load("Material/ExpertObject"));
-                    material4 = (Material)(Resources.Load("Material/ExpertFlat"));
+                    simpleMaterial = (Material)(Resources.Load("Material/ExpertSimple"));
+                    objectMaterial = (Material)(Resources.Load("Material/ExpertObject"));
+                    flatMaterial = (Material)(Resources.Load("Material/ExpertFlat"));
                     skyboxMaterial = (Material)(Resources.Load("Material/SkyboxExpert"));
                     viewInfo.player.GetComponent<Collider>().material = (PhysicMaterial)Resources.Load("Material/PhysicMaterialExpert");
                     // Expert turns both the stage container and its config by -45 degrees about Y
@@ -259,9 +259,9 @@ public class GameManager : MonoBehaviour {
                 }
                 default: {
                     material = (Material)(Resources.Load("Material/Normal"));
-                    material2 = (Material)(Resources.Load("Material/NormalSimple"));
-                    material3 = (Material)(Resources.Load("Material/NormalObject"));
-                    material4 = (Material)(Resources.Load("Material/NormalFlat"));
+                    simpleMaterial = (Material)(Resources.Load("Material/NormalSimple"));
+                    objectMaterial = (Material)(Resources.Load("Material/NormalObject"));
+                    flatMaterial = (Material)(Resources.Load("Material/NormalFlat"));
                     skyboxMaterial = (Material)(Resources.Load("Material/SkyboxNormal"));
                     bgmClip = m_NormalBgm;
                     bgmClipVolume = m_NormalBgmVolume;
@@ -273,11 +273,11 @@ public class GameManager : MonoBehaviour {
                 // Materials are matched by name substring, so the checks run from most specific to
                 // least; anything that matches none gets the base material.
                 if (mesh.material.name.Contains("NormalSimple")) {
-                    mesh.material = material2;
+                    mesh.material = simpleMaterial;
                 } else if (mesh.material.name.Contains("NormalObject")) {
-                    mesh.material = material3;
+                    mesh.material = objectMaterial;
                 } else if (mesh.material.name.Contains("NormalFlat")) {
-                    mesh.material = material4;
+                    mesh.material = flatMaterial;
                 } else {
                     mesh.material = material;
                 }

@@ -7,8 +7,8 @@ using UnityEngine;
 public class InputManager : MonoBehaviour {
   private bool m_bGyroSupport;
 
-  private Transform A;
-  private Transform B;
+  private Transform playerTransform;
+  private Transform stageTransform;
 
   private const float LowPassKernelWidthInSeconds = 0.1f;
   private Vector3 lowPassValue = Vector3.zero;
@@ -16,8 +16,8 @@ public class InputManager : MonoBehaviour {
 
   void Start() {
     Input.gyro.enabled = true;
-    A = GameManager.GetInstance().viewInfo.player.transform;
-    B = GameManager.GetInstance().viewInfo.stage.transform;
+    playerTransform = GameManager.GetInstance().viewInfo.player.transform;
+    stageTransform = GameManager.GetInstance().viewInfo.stage.transform;
 
     m_bGyroSupport = Input.gyro.enabled;
 
@@ -68,7 +68,7 @@ public class InputManager : MonoBehaviour {
 
     // This is the rotation still needed to reach the target tilt from the stage's current
     // rotation.
-    Quaternion q = correctedTilt * Quaternion.Inverse (B.rotation);
+    Quaternion q = correctedTilt * Quaternion.Inverse (stageTransform.rotation);
     Vector3 axis = new Vector3 (Mathf.DeltaAngle (0, q.eulerAngles.x), Mathf.DeltaAngle (0, q.eulerAngles.y), Mathf.DeltaAngle (0, q.eulerAngles.z));
 
     // Each axis of the remaining rotation is capped at 3, so a large tilt change is applied over
@@ -79,7 +79,7 @@ public class InputManager : MonoBehaviour {
 
     // The angle grows with the remaining error but never passes it, so the stage settles on the
     // target instead of overshooting: at a 0.02 s step 180 * 0.02 = 3.6 times the error is capped to it.
-    B.RotateAround (A.position, axis, Mathf.Min (180.0f * axis.magnitude * Time.fixedDeltaTime, axis.magnitude));
+    stageTransform.RotateAround (playerTransform.position, axis, Mathf.Min (180.0f * axis.magnitude * Time.fixedDeltaTime, axis.magnitude));
   }
 
   void RotateRigidBodyAroundPointBy (Rigidbody rb, Vector3 origin, Vector3 axis, float angle) {

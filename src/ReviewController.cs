@@ -12,13 +12,13 @@ public class ReviewController : MonoBehaviour {
   /// Use this for initialization
   /// </summary>
   void Start () {
-    var txtTitle = transform.Find ("Window/txtDescription").GetComponent<Text>();
-    var btnRate = transform.Find("Window/btnRate/txtRate").GetComponent<Text>();
-    var btnNever =  transform.Find("Window/btnNever/txtNever").GetComponent<Text>();
+    var txtDescription = transform.Find ("Window/txtDescription").GetComponent<Text>();
+    var txtRate = transform.Find("Window/btnRate/txtRate").GetComponent<Text>();
+    var txtNever =  transform.Find("Window/btnNever/txtNever").GetComponent<Text>();
  
-    txtTitle.text = SingletonManager.LocalizationManagerInstance.GetLocalizedValue("review-desc");
-    btnRate.text = SingletonManager.LocalizationManagerInstance.GetLocalizedValue("review-rate_btn");
-    btnNever.text = SingletonManager.LocalizationManagerInstance.GetLocalizedValue("review-never_btn");
+    txtDescription.text = SingletonManager.LocalizationManagerInstance.GetLocalizedValue("review-desc");
+    txtRate.text = SingletonManager.LocalizationManagerInstance.GetLocalizedValue("review-rate_btn");
+    txtNever.text = SingletonManager.LocalizationManagerInstance.GetLocalizedValue("review-never_btn");
 
     window = transform.Find ("Window").gameObject;
     this.isShowing = false;

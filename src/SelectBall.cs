@@ -46,11 +46,11 @@ public class SelectBall : MonoBehaviour
 		}
 
 		var containerRect = container.GetComponent<RectTransform>();
-		var capacity = containerRect.sizeDelta;
+		var sizeDelta = containerRect.sizeDelta;
 		// Content width is the position one past the last cell less 150; with four cells that is
 		// 1640 - 150 = 1490.
-		capacity.x = curX - 150;
-		containerRect.sizeDelta = capacity;
+		sizeDelta.x = curX - 150;
+		containerRect.sizeDelta = sizeDelta;
 
 		// Records that this screen was opened, whatever the player then picks.
 		UserDataUtil.SetLastSelectBallAt();

@@ -137,12 +137,12 @@ public class TitleManager : MonoBehaviour {
         // Cells for every difficulty go into one continuous grid. A new difficulty starts on the
         // same row where the last one stopped, not on a fresh row.
         foreach (GameManager.Difficulty difficulty in System.Enum.GetValues(typeof(GameManager.Difficulty))) {
-            for (int j = Constant.MIN_LEVEL; j <= Constant.MAX_LEVEL; j++) {
+            for (int level = Constant.MIN_LEVEL; level <= Constant.MAX_LEVEL; level++) {
                 // The prefab is loaded again for every cell, 30 times per difficulty.
                 var cell = (GameObject)Resources.Load("Title/btnCell");
                 var go = Instantiate(cell, viewInfo.goButtons.transform, false);
                 var stageCellButton = go.GetComponent<StageCellButton>();
-                var levelId = Constant.GetLevelId(j, difficulty);
+                var levelId = Constant.GetLevelId(level, difficulty);
                 m_StageCellButtonMap[levelId] = stageCellButton;
                 stageCellButton.OnStageClick += OnStageClick;
                 RectTransform t = go.GetComponent<RectTransform>();

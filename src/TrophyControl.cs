@@ -31,11 +31,11 @@ public class TrophyControl : MonoBehaviour {
     /// elapsed 2500 gives 0.75.
     /// </summary>
     public void SetTime(int elapsedTime, int trophyTime) {
-        int restTimeFloat = trophyTime - elapsedTime;
-        if (restTimeFloat < 0) {
+        int restTime = trophyTime - elapsedTime;
+        if (restTime < 0) {
             amount = 0f;
         } else {
-            amount =  (float) restTimeFloat / (float) trophyTime;
+            amount =  (float) restTime / (float) trophyTime;
         }
     }
 
