@@ -220,7 +220,7 @@ public class GameManager : MonoBehaviour {
             viewInfo.stageContainer = viewInfo.stage.transform.Find("container").gameObject;
 
             GameObject levelConfigPrefab = (GameObject)Resources.Load(String.Format("Stage/LevelConfig{0:D2}", stageId));
-            GameObject levelConfig = (GameObject)Instantiate(levelConfigPrefab);
+            GameObject levelConfig = Instantiate(levelConfigPrefab);
 
             // change material
             Material material;
@@ -519,7 +519,7 @@ public class GameManager : MonoBehaviour {
                 // 記録の保存
                 this.resultData = UserDataUtil.SetLevelClear(this.stageId, m_Difficulty, this.elapsedTimeCounter);
                 // GamecenterやPlayGamesを利用している場合はスコアを報告する
-                SingletonManager.SocialWrapperInstance.ReportScore(this.stageId, m_Difficulty, (int)this.elapsedTimeCounter);
+                SingletonManager.SocialWrapperInstance.ReportScore(this.stageId, m_Difficulty, this.elapsedTimeCounter);
 
                 foreach (var _achievement in this.resultData.achievements) {
                     SingletonManager.SocialWrapperInstance.ReportProgress(_achievement.achievementId);
@@ -530,11 +530,11 @@ public class GameManager : MonoBehaviour {
 
                 List<Parameter> _levelCompleteParams = new List<Parameter>();
                 _levelCompleteParams.Add(new Parameter(FirebaseAnalytics.ParameterLevel, SocialWrapper.GetLeaderBoardId(this.stageId, m_Difficulty)));
-                _levelCompleteParams.Add(new Parameter(FirebaseAnalytics.ParameterScore, (Int64)this.resultData.time));
+                _levelCompleteParams.Add(new Parameter(FirebaseAnalytics.ParameterScore, this.resultData.time));
                 _levelCompleteParams.Add(new Parameter(FirebaseAnalytics.ParameterSuccess, 1L));
                 _levelCompleteParams.Add(new Parameter("trophy", this.resultData.gotTrophy ? 1L : 0L));
                 foreach (var _achievement in this.resultData.achievements) {
-                    _levelCompleteParams.Add(new Parameter(FirebaseAnalytics.ParameterAchievementId, (Int64)_achievement.achievementId));
+                    _levelCompleteParams.Add(new Parameter(FirebaseAnalytics.ParameterAchievementId, _achievement.achievementId));
                 }
                 FirebaseAnalytics.LogEvent(FirebaseAnalytics.EventLevelEnd, _levelCompleteParams.ToArray());
 
@@ -775,7 +775,7 @@ public class GameManager : MonoBehaviour {
 
         // The seconds label is rewritten only when the whole-second value changes, e.g. 12,999 ms
         // shows 12.
-        int curTimeSec = Mathf.FloorToInt((int)elapsedTimeCounter / 1000);
+        int curTimeSec = Mathf.FloorToInt(elapsedTimeCounter / 1000);
         if (lastTimeSec != curTimeSec) {
             viewInfo.timeSec.text = curTimeSec.ToString();
             lastTimeSec = curTimeSec;
@@ -865,7 +865,7 @@ public class GameManager : MonoBehaviour {
         // Expert this gives 4, which is not a named Difficulty.
         if (nextStageId >= Constant.MAX_LEVEL) {
             nextStageId = Constant.MIN_LEVEL;
-            nextDifficulty = (GameManager.Difficulty)((int)nextDifficulty + 1);
+            nextDifficulty = nextDifficulty + 1;
         } else {
             nextStageId++;
         }

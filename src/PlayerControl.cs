@@ -56,7 +56,7 @@ public class PlayerControl : MonoBehaviour {
   /// </summary>
   void Update () {
     float speed = rBody.velocity.magnitude;
-    Vector2 pos = (Vector2)Camera.main.WorldToScreenPoint(transform.position);
+    Vector2 pos = Camera.main.WorldToScreenPoint(transform.position);
     // Gives -1 at the left edge, 0 at the center and 1 at the right edge; it can go past that
     // range when the ball is off-screen.
     float pan = (pos.x - screenCenter)/screenCenter;

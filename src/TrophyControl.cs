@@ -35,7 +35,7 @@ public class TrophyControl : MonoBehaviour {
         if (restTime < 0) {
             amount = 0f;
         } else {
-            amount =  (float) restTime / (float) trophyTime;
+            amount =  (float) restTime / trophyTime;
         }
     }
 
