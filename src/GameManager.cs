@@ -442,8 +442,7 @@ public class GameManager : MonoBehaviour {
                         m_RequiredRewardPracement = AdsController.Placement.UnlockLevel;
                         SingletonManager.AdsController.Load(m_RequiredRewardPracement);
                     }
-                    var _skippedResultAdsNum = UserDataUtil.GetSkipedResultAdsNum();
-                    m_bLotResultAds = LotShouldShowAds(_skippedResultAdsNum);
+                    m_bLotResultAds = LotShouldShowAds(UserDataUtil.GetSkipedResultAdsNum());
                     if (m_bLotResultAds) {
                         SingletonManager.AdsController.Load(AdsController.Placement.Result);
                     }

@@ -167,11 +167,11 @@ public class UserDataUtil : MonoBehaviour
         string sourceString = File.ReadAllText(SAVE_PATH);
 
         //// テキストを復号化する.
-        string encryptString = Enc.DecryptString(sourceString);
+        string jsonString = Enc.DecryptString(sourceString);
 
 
         // ユーザデータを復元.
-        JsonUtility.FromJsonOverwrite(encryptString, userData);
+        JsonUtility.FromJsonOverwrite(jsonString, userData);
 
         // Set only after decryption and parsing succeed; a corrupt or undecryptable file throws
         // before this, and the next call retries.
