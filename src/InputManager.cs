@@ -78,7 +78,8 @@ public class InputManager : MonoBehaviour {
     axis.z = Mathf.Clamp (axis.z, -3.0f, 3.0f);
 
     // The angle grows with the remaining error but never passes it, so the stage settles on the
-    // target instead of overshooting: at a 0.02 s step 180 * 0.02 = 3.6 times the error is capped to it.
+    // target instead of overshooting: at a 0.02 s step, 180 * 0.02 = 3.6 times the error is capped
+    // to the error itself.
     stageTransform.RotateAround (playerTransform.position, axis, Mathf.Min (180.0f * axis.magnitude * Time.fixedDeltaTime, axis.magnitude));
   }
 
